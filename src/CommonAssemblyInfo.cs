@@ -1,0 +1,15 @@
+using System;
+
+//
+// COMMON ASSEMBLY INFORMATION APPLIED TO ALL ASSEMBLIES
+//
+
+internal static class CommonAssemblyInfo 
+{
+	// Assembly copyright information.
+	internal const string Company = "Brimeto Inc.";
+	internal const string Product = "Brimeto Precision SDK";
+	internal const string Copyright = "Copyright (c) 2023, Brimeto Inc.";
+    internal const string Version = "2023.1.26696.79";
+    internal const string FileVersion = "2023.1.26696.79";
+};

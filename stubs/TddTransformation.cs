@@ -168,7 +168,7 @@ namespace TDDTransformation
             {
                 return null;
             }
-            plate = plates.FirstOrDefault(p => requestedPlate != TectonicPlate.None && PlateOf(p) == requestedPlate)
+            plate = plates.FirstOrDefault(p => PlateOf(p) == requestedPlate)
                 ?? plates.FirstOrDefault(p => Holds(p, latitude, longitude));
             initialized = true;
             return new TransformationParameters
